@@ -1,0 +1,7 @@
+namespace Chestnut.ComplianceChecker.Services
+{
+	public interface IFileSystemProvider
+	{
+		bool FileExists(string fileName);
+	}
+}

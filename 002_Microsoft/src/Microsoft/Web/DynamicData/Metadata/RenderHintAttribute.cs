@@ -1,0 +1,21 @@
+namespace Microsoft.Web.DynamicData.Metadata
+{
+    public class RenderHintAttribute : BaseMetadataAttribute
+    {
+        public string RenderHint
+        {
+            get;
+            set;
+        }
+
+        public RenderHintAttribute()
+            : this((string)null)
+        {
+        }
+
+        public RenderHintAttribute(string renderHint)
+        {
+            RenderHint = renderHint;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+
+namespace ActionOnlyForControllers
+{
+    public class Global : System.Web.HttpApplication
+    {
+        protected void Application_Start(object sender, EventArgs e)
+        {
+            RouteTable.Routes.Add(new Route()
+            {
+                Url = "[controller].mvc/[ao].html/[action]/[id]/[aop]",
+                Defaults = new
+                {
+                    action = "Index",
+                    ao = (string)null,
+                    id = "0",
+                    aop = (HttpContext.Current.Request.UrlReferrer != null ? Server.UrlEncode(HttpContext.Current.Request.UrlReferrer.PathAndQuery) : null)
+                },
+                RouteHandler = typeof(MvcRouteHandler)
+            });
+
+            RouteTable.Routes.Add(new Route()
+            {
+                Url = "[controller].mvc/[action]/[id]",
+                Defaults = new
+                {
+                    action = "Index",
+                    id = (string)null
+                },
+                RouteHandler = typeof(MvcRouteHandler)
+            });
+
+            RouteTable.Routes.Add(new Route()
+            {
+                Url = "Default.aspx",
+                Defaults = new
+                {
+                    controller = "Home",
+                    action = "Index",
+                    id = (string)null
+                },
+                RouteHandler = typeof(MvcRouteHandler)
+            });
+        }
+    }
+}
