@@ -15,7 +15,7 @@ namespace ActionOnlyForControllers.Controllers
         [ControllerAction]
         public void About()
         {
-            HttpContext.Current.Response.Write("我在Controller中输出了一串字符");
+            System.Web.HttpContext.Current.Response.Write("我在Controller中输出了一串字符");
             if (!ActionOnlyForControllers.CheckAO(RouteData))
                 RenderView("About");
         }
@@ -23,7 +23,7 @@ namespace ActionOnlyForControllers.Controllers
         [ControllerAction]
         public void About_WithoutRV()
         {
-            HttpContext.Current.Response.Write("我在Controller中输出了一串字符,但是不执行RenderView/RedirectToAction");
+            System.Web.HttpContext.Current.Response.Write("我在Controller中输出了一串字符,但是不执行RenderView/RedirectToAction");
         }
     }
 

@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+// Starts a site folder with the README's start command (serve-site) and sends it requests.
+public sealed class SiteServer : IDisposable
+{
+	public sealed class Answer
+	{
+		public int Status;
+		public string Body;
+		public string Location;
+	}
+
+	public static readonly string RepositoryRoot = FindRoot(Path.GetDirectoryName(typeof(SiteServer).Assembly.Location));
+	private readonly Process process;
+	public readonly CookieContainer Cookies = new CookieContainer();
+	public readonly string Url;
+
+	public SiteServer(string siteFolder)
+	{
+		int port = FolderServer.FreePort();
+		Url = "http://127.0.0.1:" + port;
+		process = Process.Start(new ProcessStartInfo("bash", "-c 'exec ./serve-site " + siteFolder + " " + port + " >/dev/null 2>&1'")
+		{
+			WorkingDirectory = RepositoryRoot,
+			UseShellExecute = false
+		});
+		DateTime deadline = DateTime.Now.AddSeconds(120);
+		while (true)
+		{
+			try
+			{
+				if (Send("/favicon.ico").Status != 502)
+					return;
+			}
+			catch (WebException) { }
+			if (DateTime.Now > deadline)
+				throw new TimeoutException(siteFolder + " did not start");
+			Thread.Sleep(500);
+		}
+	}
+
+	private static string FindRoot(string folder)
+	{
+		return File.Exists(Path.Combine(folder, "Backend.sln")) ? folder : FindRoot(Path.GetDirectoryName(folder.TrimEnd('/')));
+	}
+
+	/// <summary>GETs the path, or POSTs the form when one is given; redirects are not followed.</summary>
+	public Answer Send(string path, string form = null)
+	{
+		HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url + path);
+		request.AllowAutoRedirect = false;
+		request.CookieContainer = Cookies;
+		if (form != null)
+		{
+			request.Method = "POST";
+			request.ContentType = "application/x-www-form-urlencoded";
+			byte[] bytes = Encoding.UTF8.GetBytes(form);
+			using (Stream stream = request.GetRequestStream())
+				stream.Write(bytes, 0, bytes.Length);
+		}
+		HttpWebResponse response;
+		try
+		{
+			response = (HttpWebResponse)request.GetResponse();
+		}
+		catch (WebException e) when (e.Response != null)
+		{
+			response = (HttpWebResponse)e.Response;
+		}
+		using (response)
+		using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+			return new Answer { Status = (int)response.StatusCode, Body = reader.ReadToEnd(), Location = response.Headers["Location"] };
+	}
+
+	public void Dispose()
+	{
+		Process.Start("kill", "-TERM " + process.Id).WaitForExit();
+		process.WaitForExit(20000);
+	}
+}
