@@ -106,7 +106,7 @@ namespace System.Web.Mvc
 			}
 			string query = string.Join("&", values.Where(p => p.Value != null && !used.Contains(p.Key) && !defaults.ContainsKey(p.Key))
 				.Select(p => p.Key + "=" + Uri.EscapeDataString(Convert.ToString(p.Value))));
-			return VirtualPathUtility.ToAbsolute("~/" + string.Join("/", segments)) + (query.Length > 0 ? "?" + query : "");
+			return (HttpRuntime.AppDomainAppVirtualPath ?? "/").TrimEnd('/') + "/" + string.Join("/", segments) + (query.Length > 0 ? "?" + query : "");
 		}
 	}
 

@@ -2,8 +2,10 @@
  * Presents a type's properties with extra attributes taken from an IMetadataProvider. Every
  * property from the parent descriptor is passed to the provider. A property with settings is
  * replaced by a MetadataPropertyDescriptorWrapper carrying those attributes, and the rest are
- * passed through unchanged, keeping their original order.
+ * passed through unchanged, keeping their original order. The type's attributes gain those settings,
+ * converted to the runtime's type-level attributes.
  */
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
@@ -41,6 +43,19 @@ namespace Microsoft.Web.DynamicData.Metadata {
 			}
 
 			return baseProperties;
+		}
+
+		/// <summary>
+		/// Adds each property's settings, converted to type-level attributes that name the property.
+		/// </summary>
+		public override AttributeCollection GetAttributes() {
+			List<Attribute> attributes = base.GetAttributes().Cast<Attribute>().ToList();
+			foreach(PropertyDescriptor baseProperty in base.GetProperties()) {
+				foreach(BaseMetadataAttribute attribute in _metadataProvider.GetFieldMetadata(baseProperty)) {
+					attributes.Add(MetadataAttributeConverter.Instance.ConvertFromNewToOld(baseProperty.Name, attribute));
+				}
+			}
+			return new AttributeCollection(attributes.ToArray());
 		}
 
 	}
