@@ -20,8 +20,22 @@ public sealed class SiteServer : IDisposable
 	public readonly CookieContainer Cookies = new CookieContainer();
 	public readonly string Url;
 
-	public SiteServer(string siteFolder)
+	/// <summary>Serves a copy of the site folder (less obj/ and its databases) when asked, so that it starts empty.</summary>
+	public SiteServer(string siteFolder, bool copy = false)
 	{
+		if (copy)
+		{
+			string target = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(Path.Combine(RepositoryRoot, siteFolder), "*", SearchOption.AllDirectories))
+			{
+				string relative = file.Substring(Path.Combine(RepositoryRoot, siteFolder).Length + 1);
+				if (relative.StartsWith("obj/") || relative.EndsWith(".sqlite"))
+					continue;
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(target, relative)));
+				File.Copy(file, Path.Combine(target, relative));
+			}
+			siteFolder = target;
+		}
 		int port = FolderServer.FreePort();
 		Url = "http://127.0.0.1:" + port;
 		process = Process.Start(new ProcessStartInfo("bash", "-c 'exec ./serve-site " + siteFolder + " " + port + " >/dev/null 2>&1'")

@@ -53,7 +53,7 @@ namespace System.Web.Mvc
 			if (action == null)
 				throw new HttpException(404, "No action '" + actionName + "' in " + GetType().Name);
 			object[] args = action.GetParameters().Select(p => (object)(
-				Convert.ToString(RouteData.Values.ContainsKey(p.Name) ? RouteData.Values[p.Name] : null)
+				(RouteData.Values.ContainsKey(p.Name) ? RouteData.Values[p.Name]?.ToString() : null)
 				?? Request.QueryString[p.Name] ?? Request.Form[p.Name])).ToArray();
 			try
 			{

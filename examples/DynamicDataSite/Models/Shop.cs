@@ -74,7 +74,7 @@ namespace DynamicDataSite.Models
 		[Column]
 		public string Name { get; set; }
 
-		[Column(DbType = "TEXT")]
+		[Column(DbType = "NVarChar(MAX)")]
 		public string Description { get; set; }
 
 		[Column(CanBeNull = false)]

@@ -104,9 +104,12 @@ namespace System.Web.Mvc
         {
             System.Collections.IEnumerator e = query.GetEnumerator();
             // Takes the first row only: the result of MoveNext is not checked, and unlike Single
-            // it does not look for a second row.
-            e.MoveNext();
-            return e.Current;
+            // it does not look for a second row. The reader is closed before the row is returned.
+            using (e as IDisposable)
+            {
+                e.MoveNext();
+                return e.Current;
+            }
         }
 
         #region TempData extensions
