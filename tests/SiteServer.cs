@@ -17,6 +17,7 @@ public sealed class SiteServer : IDisposable
 
 	public static readonly string RepositoryRoot = FindRoot(Path.GetDirectoryName(typeof(SiteServer).Assembly.Location));
 	private readonly Process process;
+	private readonly string copied;
 	public readonly CookieContainer Cookies = new CookieContainer();
 	public readonly string Url;
 
@@ -34,7 +35,7 @@ public sealed class SiteServer : IDisposable
 				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(target, relative)));
 				File.Copy(file, Path.Combine(target, relative));
 			}
-			siteFolder = target;
+			siteFolder = copied = target;
 		}
 		int port = FolderServer.FreePort();
 		Url = "http://127.0.0.1:" + port;
@@ -95,5 +96,7 @@ public sealed class SiteServer : IDisposable
 	{
 		Process.Start("kill", "-TERM " + process.Id).WaitForExit();
 		process.WaitForExit(20000);
+		if (copied != null)
+			Directory.Delete(copied, true);
 	}
 }
