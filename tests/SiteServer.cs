@@ -26,10 +26,10 @@ public sealed class SiteServer : IDisposable
 	{
 		if (copy)
 		{
-			string target = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-			foreach (string file in Directory.GetFiles(Path.Combine(RepositoryRoot, siteFolder), "*", SearchOption.AllDirectories))
+			string source = Path.Combine(RepositoryRoot, siteFolder), target = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
 			{
-				string relative = file.Substring(Path.Combine(RepositoryRoot, siteFolder).Length + 1);
+				string relative = file.Substring(source.Length + 1);
 				if (relative.StartsWith("obj/") || relative.EndsWith(".sqlite"))
 					continue;
 				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(target, relative)));

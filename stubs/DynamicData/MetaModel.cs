@@ -198,9 +198,9 @@ namespace System.Web.DynamicData
 			string kind = member is DynamicMetaForeignKeyMember ? "ForeignKey" : member is DynamicMetaChildrenMember ? "Children" : "Text";
 			string[] suffixes = mode == DynamicTemplateMode.Insert ? new[] { "_Insert", "_Edit" } : new[] { mode == DynamicTemplateMode.Edit ? "_Edit" : "" };
 			foreach (string name in new[] { member.Facet<RenderHintAttribute>()?.RenderHint, kind })
-				foreach (string suffix in suffixes)
-					if (name != null && HostingEnvironment.VirtualPathProvider.FileExists("~/FieldTemplates/" + name + suffix + ".ascx"))
-						return "~/FieldTemplates/" + name + suffix + ".ascx";
+				foreach (string path in suffixes.Select(suffix => "~/FieldTemplates/" + name + suffix + ".ascx"))
+					if (name != null && HostingEnvironment.VirtualPathProvider.FileExists(path))
+						return path;
 			return null;
 		}
 	}

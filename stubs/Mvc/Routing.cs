@@ -84,7 +84,7 @@ namespace System.Web.Mvc
 			bool leftOut = false;
 			foreach (string part in Url.Split('/'))
 			{
-				int given = 0, missing = 0;
+				int given = 0, missing = 0, undefaulted = 0;
 				string segment = Parameter.Replace(part, m =>
 				{
 					object value;
@@ -94,9 +94,10 @@ namespace System.Web.Mvc
 						return Uri.EscapeDataString(Convert.ToString(value));
 					}
 					missing++;
-					return defaults.ContainsKey(m.Groups[1].Value) ? "" : null;
+					undefaulted += defaults.ContainsKey(m.Groups[1].Value) ? 0 : 1;
+					return "";
 				});
-				if (missing > 0 && (given > 0 || Parameter.Matches(part).Cast<Match>().Any(m => !defaults.ContainsKey(m.Groups[1].Value))))
+				if (undefaulted > 0 || (missing > 0 && given > 0))
 					return null;
 				if (missing == 0 && leftOut)
 					return null;
