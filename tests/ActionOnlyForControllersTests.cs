@@ -52,6 +52,14 @@ public class ActionOnlyForControllersTests : IClassFixture<ActionOnlyForControll
 		Assert.Equal("/Home.mvc/Index", answer.Location);
 	}
 
+	[Fact]
+	public void AoRouteWithoutAPathRedirectsToTheReferrerOfEachRequest()
+	{
+		Assert.Equal("/Home.mvc/Index", site.Send("/Home.mvc/1.html/About", referrer: site.Url + "/Home.mvc/Index").Location);
+		Assert.Equal("/Default.aspx?x=1", site.Send("/Home.mvc/1.html/About", referrer: site.Url + "/Default.aspx?x=1").Location);
+		AssertAboutView(site.Send("/Home.mvc/1.html/About"));
+	}
+
 	[Theory]
 	[InlineData("/Home.mvc/1.html/About/0/http%3A%2F%2Fexample.com%2F")]
 	[InlineData("/Home.mvc/1.html/About/0/%2F%2Fexample.com%2F")]

@@ -65,10 +65,11 @@ public sealed class SiteServer : IDisposable
 	}
 
 	/// <summary>GETs the path, or POSTs the form when one is given; redirects are not followed.</summary>
-	public Answer Send(string path, string form = null)
+	public Answer Send(string path, string form = null, string referrer = null)
 	{
 		HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url + path);
 		request.AllowAutoRedirect = false;
+		request.Referer = referrer;
 		request.CookieContainer = Cookies;
 		if (form != null)
 		{

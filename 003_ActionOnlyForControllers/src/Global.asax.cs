@@ -16,7 +16,8 @@ namespace ActionOnlyForControllers
                     action = "Index",
                     ao = (string)null,
                     id = "0",
-                    aop = (HttpContext.Current.Request.UrlReferrer != null ? Server.UrlEncode(HttpContext.Current.Request.UrlReferrer.PathAndQuery) : null)
+                    // When the URL leaves aop out, CheckAO takes the referrer of that request.
+                    aop = (string)null
                 },
                 RouteHandler = typeof(MvcRouteHandler)
             });

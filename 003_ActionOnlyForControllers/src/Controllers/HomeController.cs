@@ -37,7 +37,8 @@ namespace ActionOnlyForControllers.Controllers
                 return false;
             }
 
-            string _aop = !string.IsNullOrEmpty((rd.Values["ao"].ToString())) && rd.Values["ao"].ToString() != "0" && rd.Values["aop"] != null ? HttpContext.Current.Server.UrlDecode(rd.Values["aop"].ToString()) : null;
+            object aop = rd.Values["aop"] ?? (HttpContext.Current.Request.UrlReferrer != null ? HttpContext.Current.Server.UrlEncode(HttpContext.Current.Request.UrlReferrer.PathAndQuery) : null);
+            string _aop = !string.IsNullOrEmpty((rd.Values["ao"].ToString())) && rd.Values["ao"].ToString() != "0" && aop != null ? HttpContext.Current.Server.UrlDecode(aop.ToString()) : null;
             _aoFlag = string.IsNullOrEmpty(_aop) || !IsLocalPath(_aop);
             if (!_aoFlag)
             {
