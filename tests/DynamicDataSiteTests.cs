@@ -62,7 +62,7 @@ public class DynamicDataSiteTests : IClassFixture<DynamicDataSiteServer>
 
 		Assert.Contains("<form action=\"/Product.mvc/Create\" method=post >", page);
 		Assert.Contains("<input id=\"Name\" name=\"Name\" size=\"20\"  value=\"\">", page);
-		Assert.Contains("<textarea id=\"Description\"name=\"Description\"", page);
+		Assert.Contains("<textarea id=\"Description\" name=\"Description\"", page);
 		Assert.Contains("<input id=\"formSubmit\" name=\"formSubmit\" size=\"20\" type=\"hidden\"  value=\"1\">", page);
 	}
 
@@ -98,12 +98,12 @@ public class DynamicDataSiteTests : IClassFixture<DynamicDataSiteServer>
 		Assert.Equal("/Product.mvc/new", Post("/Product.mvc/Create", "Id=50&Name=&Description=+x+%3E+y+&Price=abc&Category=5").Location);
 		string page = site.Send("/Product.mvc/new").Body;
 		Assert.Contains("A product needs a name", page);
-		Assert.Contains("value=\"abc\">\n<span class=\"error\">abc is not a valid value for Int32.", page);
+		Assert.Contains("value=\"abc\">\n<span class=\"error\">abc is not a valid value for Decimal.", page);
 		Assert.Contains(">x &gt; y</textarea>", page);
 		Assert.Contains("<option value=\"5\" selected>", page);
 
-		Post("/Product.mvc/Create", "Id=51&Name=Fig&Price=10001&Category=5");
-		Assert.Contains("value=\"10001\">\n<span class=\"error\">Must be between 1 and 10000</span>", site.Send("/Product.mvc/new").Body);
+		Post("/Product.mvc/Create", "Id=51&Name=Fig&Price=10000.5&Category=5");
+		Assert.Contains("value=\"10000.5\">\n<span class=\"error\">Must be between 1 and 10000</span>", site.Send("/Product.mvc/new").Body);
 		Assert.Equal(500, site.Send("/Product.mvc/show/51").Status);
 	}
 

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Caching;
+using System.Web.SessionState;
 using System.Web.DynamicData;
 using System.Web.Mvc;
 using DynamicDataSite.Controllers;
@@ -62,6 +64,11 @@ public class DynamicDataTests : IClassFixture<ShopDatabase>
 		public System.Collections.IDictionary Items { get; } = new System.Collections.Hashtable();
 		public HttpResponse Response { get; private set; }
 		public ResponseContext() { Response = new HttpResponse(Output); }
+	}
+
+	private sealed class FieldTemplate : MvcFieldTemplateUserControlBase
+	{
+		public string Parent { get { return ForeignKeyPath; } }
 	}
 
 	private readonly ShopDatabase database;
@@ -128,7 +135,7 @@ public class DynamicDataTests : IClassFixture<ShopDatabase>
 		Assert.Equal("<input id=\"Name\" name=\"Name\" size=\"20\"  value=\"a&quot;b\">", html.TextBox("Name", "a\"b"));
 		Assert.Equal("<input id=\"Name\" name=\"Name\" size=\"10\" maxlength=\"5\" value=\"x\">", html.TextBox("Name", "x", 10, 5));
 		Assert.Equal("<input id=\"Id\" name=\"Id\" size=\"20\" type=\"hidden\"  value=\"5\">", html.Hidden("Id", 5));
-		Assert.Equal("<textarea id=\"Text\"name=\"Text\" rows=\"3\" cols=\"4\" >a&lt;b</textarea>", html.TextArea("Text", " a<b ", 3, 4));
+		Assert.Equal("<textarea id=\"Text\" name=\"Text\" rows=\"3\" cols=\"4\" >a&lt;b</textarea>", html.TextArea("Text", " a<b ", 3, 4));
 		Assert.Equal("<input type=password id=\"password\" name=\"password\" size=20 class=\"x\"  value=\"\"/>", html.Password("password", 20, "", new { @class = "x" }));
 	}
 
@@ -154,5 +161,48 @@ public class DynamicDataTests : IClassFixture<ShopDatabase>
 		Assert.Equal("ten", info["price"].PreviousValue);
 		Assert.Empty(info["Price"].ErrorMessages);
 		Assert.Throws<KeyNotFoundException>(() => info["Name"]);
+	}
+
+	[Fact]
+	public void MakeUrlEncodesTheValuesAndTheReturnPathAndLeavesOutNulls()
+	{
+		ViewPage page = new ViewPage();
+		HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/Product.mvc/list", ""), new HttpResponse(TextWriter.Null));
+		try
+		{
+			// Binds the request to the page, then fails outside a host.
+			Assert.Throws<NullReferenceException>(() => page.ProcessRequest(HttpContext.Current));
+			SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s", new SessionStateItemCollection(), null, 1, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+			ProductController controller = new ProductController();
+			new DynamicViewData<Product>(controller);
+			HttpContext.Current.Items[typeof(ViewContext)] = new ViewContext(context, html.ViewContext.RouteData, controller.ViewData, new TempDataDictionary(HttpContext.Current.Session));
+
+			Assert.Equal("/Product.mvc/list?Name=a+b%26c&returnPath=%2fProduct.mvc%2flist",
+				DynamicViewData.GetDynamicViewData(page).MakeUrl("list", "Product", new { Name = "a b&c", Category = (string)null }));
+		}
+		finally
+		{
+			HttpContext.Current = null;
+		}
+	}
+
+	[Fact]
+	public void ForeignKeyPathIsEmptyOnAFormForANewRow()
+	{
+		Assert.Equal("", new FieldTemplate { MetaMember = products.FindColumn("Category") }.Parent);
+	}
+
+	[Fact]
+	public void DataBinderKeepsTheOneFieldGiven()
+	{
+		List<Product> rows = new List<Product> { new Product { Id = 1, Name = "Plum" } };
+		DataTable table = new DataTable();
+		table.Columns.Add("Id");
+		table.Columns.Add("Name");
+		table.Rows.Add("1", "Plum");
+
+		Assert.Equal(new object[] { "Plum" }, MvcControlDataBinder.EvalDataSource(rows, "Name", null).Rows[0].ItemArray);
+		Assert.Equal(new object[] { "1" }, MvcControlDataBinder.EvalDataSource(rows, "", "Id").Rows[0].ItemArray);
+		Assert.Equal(new object[] { "Plum" }, MvcControlDataBinder.EvalDataSource(table.CreateDataReader(), "Name", null).Rows[0].ItemArray);
 	}
 }

@@ -7,7 +7,7 @@ CREATE TABLE Product (
   Id INTEGER NOT NULL PRIMARY KEY,
   Name TEXT NOT NULL,
   Description TEXT,
-  Price INTEGER NOT NULL,
+  Price NUMERIC NOT NULL,
   CategoryId INTEGER NOT NULL REFERENCES Category (Id)
 );
 -- The table of Mono's SQLite membership provider.

@@ -78,7 +78,7 @@ namespace DynamicDataSite.Models
 		public string Description { get; set; }
 
 		[Column(CanBeNull = false)]
-		public int Price { get; set; }
+		public decimal Price { get; set; }
 
 		[Column(CanBeNull = false)]
 		public int CategoryId { get; set; }
@@ -102,6 +102,6 @@ namespace DynamicDataSite.Models
 		public string Name { get; set; }
 
 		[Range(1, 10000)]
-		public int Price { get; set; }
+		public decimal Price { get; set; }
 	}
 }

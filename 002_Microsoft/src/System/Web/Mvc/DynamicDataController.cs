@@ -188,7 +188,7 @@ namespace System.Web.Mvc {
                 if (value != null) {
                     RangeAttribute range = (RangeAttribute)column.GetMetaDataAttribute(typeof(RangeAttribute));
                     if (range != null) {
-                        if ((int)newValue < (int)range.Minimum || (int)newValue > (int)range.Maximum) {
+                        if (Convert.ToDouble(newValue) < (int)range.Minimum || Convert.ToDouble(newValue) > (int)range.Maximum) {
                             AddFormFieldError(column, String.Format("Must be between {0} and {1}", (int)range.Minimum, (int)range.Maximum));
                             continue;
                         }

@@ -212,7 +212,7 @@ namespace System.Web.Mvc
             string url = MakeActionUrl(tableType.Name, action, keyValueString);
 
             if (includeReturnPath)
-                url += "?returnPath=" + _viewPage.Request.Path;
+                url += "?returnPath=" + HttpUtility.UrlEncode(_viewPage.Request.Path);
 
             return url;
         }
@@ -241,6 +241,10 @@ namespace System.Web.Mvc
             bool first = true;
             foreach (PropertyValue p in GetProperties(values))
             {
+                // A null value is left out of the query string.
+                if (p.Value == null)
+                    continue;
+
                 // Add a ? before the first one, or & before the rest
                 if (first)
                 {
@@ -259,16 +263,16 @@ namespace System.Web.Mvc
                 // value is an entity).
                 string strValue = DynamicMvcUtil.GetEntityKeyString(p.Value);
                 // A null from GetEntityKeyString means the value is not handled as an entity, so
-                // its ToString is used; either way the text is appended as it is.
+                // its ToString is used; either way the text is URL-encoded.
                 if (strValue == null)
                     strValue = p.Value.ToString();
-                url += strValue;
+                url += HttpUtility.UrlEncode(strValue);
             }
 
             // Set a returnPath parameter to the current URL, combining the context of the current
             // page with any changes selected as if the user navigated to the details page.
             url += first ? "?" : "&";
-            url = url + "returnPath=" + _viewPage.Request.Path;
+            url = url + "returnPath=" + HttpUtility.UrlEncode(_viewPage.Request.Path);
             return url;
         }
 

@@ -23,8 +23,8 @@ namespace System.Web.Mvc
     {
 	
 		/// <summary>
-		/// With only a text field, that field is passed as both keys. Otherwise the keys are value
-		/// field then text field, the same Value/Text order the Array branch produces.
+		/// With only a text field or only a value field, that field is the one key. Otherwise the keys
+		/// are value field then text field, the same Value/Text order the Array branch produces.
 		/// </summary>
 		internal static DataTable EvalDataSource(object dataSource,
 			string textField, string valueField) {
@@ -40,7 +40,9 @@ namespace System.Web.Mvc
 			else {
 
 				if(!string.IsNullOrEmpty(textField) && string.IsNullOrEmpty(valueField)) {
-					tbl = SourceToTable(dataSource, textField,textField);
+					tbl = SourceToTable(dataSource, textField);
+				} else if(string.IsNullOrEmpty(textField)) {
+					tbl = SourceToTable(dataSource, valueField);
 				} else {
 					tbl = SourceToTable(dataSource,valueField, textField);
 				}
@@ -177,7 +179,8 @@ namespace System.Web.Mvc
 					tblSource = dataSource as DataTable;
 				}
 
-				tbl = CopyTable(tblSource, dataSourceKeys);
+				if(tblSource != null)
+					tbl = CopyTable(tblSource, dataSourceKeys);
 				
 			} else if (dataSource is Array) {
 				// The keys are ignored for arrays. Each element's ToString fills both columns, so

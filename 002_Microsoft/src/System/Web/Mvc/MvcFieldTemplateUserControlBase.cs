@@ -90,8 +90,8 @@ namespace System.Web.Mvc {
 		protected string ForeignKeyPath {
 			get {
 				// For a foreign-key member this value is the related entity, which MakeUrl turns
-				// into a link to its "show" page. It is empty when no parent is set.
-				object data = DataBinder.GetPropertyValue(EntityInstance, this.MetaMember.Name);
+				// into a link to its "show" page. It is empty when no entity or no parent is set.
+				object data = DataValue;
 				if(data == null)
 					return string.Empty;
 
@@ -113,7 +113,7 @@ namespace System.Web.Mvc {
 				DynamicMetaMember parentMetaMember = childrenMember.MetaTable.IdentityMetaMembers[0];
 				object id = DataBinder.GetPropertyValue(row, parentMetaMember.Name);
 				return string.Format("{0}?{1}={2}",actionName,
-					childrenMember.MetaMemberInOtherTable.Name, id);
+					childrenMember.MetaMemberInOtherTable.Name, HttpUtility.UrlEncode(Convert.ToString(id)));
 
 			}
 		}

@@ -57,7 +57,7 @@ namespace System.Web.Mvc {
         public static string TextArea(this HtmlHelper helper, string htmlName, object value, int rows, int cols, int maxlength, object htmlAttributes)
         {
 
-            string textArea = "<textarea id=\"{0}\"name=\"{0}\" rows=\"{1}\" cols=\"{2}\" {3}>{4}</textarea>";
+            string textArea = "<textarea id=\"{0}\" name=\"{0}\" rows=\"{1}\" cols=\"{2}\" {3}>{4}</textarea>";
 
             string extraAttrs = String.Empty;
 
