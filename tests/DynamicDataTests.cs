@@ -68,7 +68,7 @@ public class DynamicDataTests : IClassFixture<ShopDatabase>
 
 	private sealed class FieldTemplate : MvcFieldTemplateUserControlBase
 	{
-		public string Parent { get { return ForeignKeyPath; } }
+		public string ParentLink { get { return ForeignKeyPath; } }
 	}
 
 	private readonly ShopDatabase database;
@@ -189,7 +189,7 @@ public class DynamicDataTests : IClassFixture<ShopDatabase>
 	[Fact]
 	public void ForeignKeyPathIsEmptyOnAFormForANewRow()
 	{
-		Assert.Equal("", new FieldTemplate { MetaMember = products.FindColumn("Category") }.Parent);
+		Assert.Equal("", new FieldTemplate { MetaMember = products.FindColumn("Category") }.ParentLink);
 	}
 
 	[Fact]
