@@ -16,8 +16,6 @@ using System.Web.DynamicData;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Data.Linq;
-using System.Linq.Expressions;
-using System.Reflection;
 using System.Globalization;
 using System.Web.UI;
 
