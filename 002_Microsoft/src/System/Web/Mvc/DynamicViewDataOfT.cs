@@ -19,7 +19,7 @@ namespace System.Web.Mvc
         /// <summary>
         /// Called by the generated view page, to get a DynamicViewData instance, typed according the the view page's models.
         /// </summary>
-        public static DynamicViewData<T> GetDynamicViewData(ViewPage viewPage)
+        public static new DynamicViewData<T> GetDynamicViewData(ViewPage viewPage)
         {
             // The cast fails if the controller built the instance with a different element type
             // than the page expects.
