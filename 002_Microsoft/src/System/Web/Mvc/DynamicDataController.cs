@@ -217,16 +217,16 @@ namespace System.Web.Mvc {
         }
 
         private void AddFormFieldError(DynamicMetaMember member, string message) {
-            EnsureForErrorInfo();
+            EnsureFormErrorInfo();
             _formErrorInfo[member.Name].ErrorMessages.Add(message);
         }
 
         private void AddEntityError(string message) {
-            EnsureForErrorInfo();
+            EnsureFormErrorInfo();
             _formErrorInfo.ErrorMessages.Add(message);
         }
 
-        private void EnsureForErrorInfo() {
+        private void EnsureFormErrorInfo() {
             if (_formErrorInfo == null) {
                 _formErrorInfo = new DynamicFormErrorInfo(Request.Form);
                 TempData.SetFormErrorInfo(_formErrorInfo);
