@@ -189,7 +189,7 @@ namespace System.Web.Mvc {
                     RangeAttribute range = (RangeAttribute)column.GetMetaDataAttribute(typeof(RangeAttribute));
                     if (range != null) {
                         if (Convert.ToDouble(newValue) < (int)range.Minimum || Convert.ToDouble(newValue) > (int)range.Maximum) {
-                            AddFormFieldError(column, String.Format("Must be between {0} and {1}", (int)range.Minimum, (int)range.Maximum));
+                            AddFormFieldError(column, String.Format("Must be between {0} and {1}", range.Minimum, range.Maximum));
                             continue;
                         }
                     }
