@@ -12,7 +12,7 @@ namespace Microsoft.Web.DynamicData.Metadata
         }
 
         public RegexAttribute()
-            : this((string)null)
+            : this(null)
         {
         }
 

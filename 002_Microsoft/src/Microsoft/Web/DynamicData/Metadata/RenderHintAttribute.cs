@@ -9,7 +9,7 @@ namespace Microsoft.Web.DynamicData.Metadata
         }
 
         public RenderHintAttribute()
-            : this((string)null)
+            : this(null)
         {
         }
 
