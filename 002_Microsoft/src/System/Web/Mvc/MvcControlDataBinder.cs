@@ -158,9 +158,9 @@ namespace System.Web.Mvc
 								tbl.Columns.Add(c);
 							}
 						}
-						foreach(object col in tbl.Columns) {
-							val = rdr[((DataColumn)col).ColumnName].ToString();
-							row[((DataColumn)col).ColumnName] = val;
+						foreach(DataColumn col in tbl.Columns) {
+							val = rdr[col.ColumnName].ToString();
+							row[col.ColumnName] = val;
 						}
 						
 					}
