@@ -15,10 +15,10 @@ namespace Chestnut.ComplianceChecker.Services
 
 		public string Value(DateTime date)
 		{
-			DateTime[] orderedDates = History.Keys.Where(p => date >= p).ToArray();
-			if (orderedDates.Count() > 0)
+			DateTime[] startedDates = History.Keys.Where(p => date >= p).ToArray();
+			if (startedDates.Count() > 0)
 			{
-				DateTime maxDate = orderedDates.Max();
+				DateTime maxDate = startedDates.Max();
 				return History[maxDate];
 			}
 
