@@ -6,7 +6,7 @@ using System.Data.Linq.Mapping;
 
 namespace Microsoft.Web.DynamicData.Metadata {
     /// <summary>
-    /// A Description Attribute, to use instead of Linqtosql's Description Attribute (that has issues with localization)
+    /// A Description Attribute, to use instead of LINQ to SQL's Description Attribute (that has issues with localization)
     /// </summary>
     public class DescriptionAttribute : BaseMetadataAttribute
     {
